@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using NahimicSettingsIPCLib;
+
+namespace NahimicSettingsWPFControls
+{
+    public class NSPresetSupportList : List<NSPresetSupportEntry>
+    {
+        public NSPresetSupportList() : base() { }
+    }
+
+    public class NSPresetSupportEntry
+    {
+        public ENahimicSetting NSetting { get; set; }
+
+        public override bool Equals(object obj)
+        {
+            // Throws NullReferenceException when obj is null or not an NSPresetSupportEntry, since
+            // the cast gives null.
+            return (obj as NSPresetSupportEntry).NSetting.Equals(this.NSetting);
+        }
+
+        /// <summary>
+        /// Agrees with Equals: entries holding the same setting hash the same.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.NSetting.GetHashCode();
+        }
+    }
+}
