@@ -83,7 +83,13 @@ namespace NahimicSettingsWPFControls
 
                 PART_NSRadio.Checked += NSRadioButton_Checked;
                 PART_NSRadio.Unchecked += NSRadioButton_Unchecked;
-                PART_NSRadio.Content = Content;
+                // Content given by the user is moved into the radio label and the grid becomes the
+                // content again; the check stops this from repeating on a second load.
+                if (Content != ContentGrid)
+                {
+                    PART_NSRadio.Content = Content;
+                    Content = ContentGrid;
+                }
                 State = state;
 
                 (s_NahimicSettings as INahimicSettingsCOMCtrl).SerializeOnWrite(true);

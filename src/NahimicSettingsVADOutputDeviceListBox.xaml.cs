@@ -103,11 +103,9 @@ namespace NahimicSettingsWPFControls
     {
       try
       {
-        SubscribeToNSetting();
-
-        // NSetting is set after SubscribeToNSetting; whatever NSetting held before is what that
-        // call saw.
+        // NSetting is set before SubscribeToNSetting, which listens to the setting it holds.
         NSetting = NahimicSettingsIPCLib.ENahimicSetting.ENS_VADOutputDeviceList;
+        SubscribeToNSetting();
 
         PART_NSVADOutputDeviceListBox.SelectionChanged += NSVADOutputDeviceListBox_SelectionChanged;
 
