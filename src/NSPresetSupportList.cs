@@ -15,9 +15,8 @@ namespace NahimicSettingsWPFControls
 
         public override bool Equals(object obj)
         {
-            // Throws NullReferenceException when obj is null or not an NSPresetSupportEntry, since
-            // the cast gives null.
-            return (obj as NSPresetSupportEntry).NSetting.Equals(this.NSetting);
+            NSPresetSupportEntry other = obj as NSPresetSupportEntry;
+            return other != null && other.NSetting.Equals(this.NSetting);
         }
 
         /// <summary>

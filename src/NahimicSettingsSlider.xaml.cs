@@ -197,10 +197,12 @@ namespace NahimicSettingsWPFControls
           animation.From = PART_NSSlider.Value;
           animation.To = dSliderValue;
           animation.Duration = new Duration(TimeSpan.FromMilliseconds(70));
+          animation.FillBehavior = FillBehavior.Stop;
           animation.Completed += this.SetValueAnimation_Completed;
           PART_NSSlider.BeginAnimation(Slider.ValueProperty, animation);
-          // The animation overrides the displayed value while it runs; the local value is also
-          // set, so ValueChanged fires and the slider keeps the target afterwards.
+          // The animation overrides the displayed value only while it runs; the local value is
+          // also set, so ValueChanged fires and the slider keeps the target and follows the mouse
+          // afterwards.
           PART_NSSlider.Value = dSliderValue;
         }
       }));

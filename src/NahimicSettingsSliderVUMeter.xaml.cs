@@ -108,6 +108,7 @@ namespace NahimicSettingsWPFControls
             anim.From = PART_NSSlider.Value;
             anim.To = newSliderValue;
             anim.Duration = new Duration(TimeSpan.FromMilliseconds(80)); // less than 100ms quick but not abrutly
+            anim.FillBehavior = FillBehavior.Stop; // once ended, the slider follows the mouse again
 
             anim.Completed += delegate
             {
@@ -116,6 +117,8 @@ namespace NahimicSettingsWPFControls
             };
 
             PART_NSSlider.BeginAnimation(Slider.ValueProperty, anim);
+            // The slider keeps the target when the animation stops; muted, it is not written back.
+            PART_NSSlider.Value = newSliderValue;
         }
         #endregion
 

@@ -268,9 +268,7 @@ namespace NahimicSettingsWPFControls
                 try
                 {
                     SetValueToNS(e);
-                    // Sets green without checking whether the new value equals the default, so a
-                    // default entered by Return shows green, not lime, until the next text change.
-                    PART_InfosTextBlock.Background = System.Windows.Media.Brushes.Green;
+                    SetTextBlockColor();
                 }
                 catch (Exception err)
                 {

@@ -28,5 +28,7 @@ public class SettingEntryTests
         Assert.Contains(same, list);
         Assert.Equal(list[0].GetHashCode(), same.GetHashCode());
         Assert.DoesNotContain(new NSPresetSupportEntry { NSetting = ENahimicSetting.ENS_GainVUMeter }, list);
+        Assert.False(same.Equals(null));
+        Assert.False(same.Equals(new NSResetSettingEntry { NSetting = ENahimicSetting.ENS_Gain }));
     }
 }
