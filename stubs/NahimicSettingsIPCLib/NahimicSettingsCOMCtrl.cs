@@ -48,11 +48,19 @@ namespace NahimicSettingsIPCLib
             remove { lock (s_Store) s_SettingChanged -= value; }
         }
 
-        static Setting Find(ENahimicSetting eSetting, ENahimicSettingType eType)
+        static Setting Find(ENahimicSetting eSetting)
         {
             Setting setting;
-            if (!s_Store.TryGetValue(eSetting, out setting) || setting.Type != eType)
-                throw new COMException("Setting " + eSetting + " is not a supported " + eType + " setting");
+            if (!s_Store.TryGetValue(eSetting, out setting))
+                throw new COMException("Setting " + eSetting + " is not supported");
+            return setting;
+        }
+
+        static Setting Find(ENahimicSetting eSetting, ENahimicSettingType eType)
+        {
+            Setting setting = Find(eSetting);
+            if (setting.Type != eType)
+                throw new COMException("Setting " + eSetting + " is not a " + eType + " setting");
             return setting;
         }
 
@@ -79,10 +87,7 @@ namespace NahimicSettingsIPCLib
 
         public void ReadSettingType(ENahimicSetting eSetting, out ENahimicSettingType eType)
         {
-            Setting setting;
-            if (!s_Store.TryGetValue(eSetting, out setting))
-                throw new COMException("Setting " + eSetting + " is not supported");
-            eType = setting.Type;
+            eType = Find(eSetting).Type;
         }
 
         public void GetBoolSetting(ENahimicSetting eSetting, out bool bValue)
