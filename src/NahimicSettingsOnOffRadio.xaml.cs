@@ -91,13 +91,16 @@ namespace NahimicSettingsWPFControls
                     Content = ContentGrid;
                 }
                 State = state;
-
-                (s_NahimicSettings as INahimicSettingsCOMCtrl).SerializeOnWrite(true);
-
             }
             catch (COMException ex)
             {
                 Console.Out.WriteLine("Error ! Not supported settings: " + ex.Message);
+            }
+            finally
+            {
+                // Writes are serialized again even when the setting failed to load.
+                if (s_NahimicSettings != null)
+                    (s_NahimicSettings as INahimicSettingsCOMCtrl).SerializeOnWrite(true);
             }
         }
 

@@ -226,8 +226,8 @@ namespace NahimicSettingsWPFControls
           PART_NSSlider.TickFrequency = ValueStep;
         }
         SubscribeToNSetting();
-        // Writes are not serialized during setup and are turned back on at the end; a COM failure
-        // in between skips the re-enable.
+        // Writes are not serialized during setup; the finally below turns them back on, even
+        // after a COM failure.
         s_NahimicSettings.SerializeOnWrite(false);
         float bDefaultValue, bMin, bMax;
         s_NahimicSettings.GetFloatTraits(NSetting, out bDefaultValue, out bMin, out bMax);
@@ -259,11 +259,17 @@ namespace NahimicSettingsWPFControls
         PART_NSSlider.Value = Scale(bValue, SettingsMinimum, SettingsMaximum, PART_NSSlider.Minimum, PART_NSSlider.Maximum);
 
         IsBlind = false;
-        s_NahimicSettings.SerializeOnWrite(true);
       }
       catch (System.Runtime.InteropServices.COMException exception)
       {
         Console.Out.WriteLine("Error ! Not supported settings: " + exception.Message);
+      }
+      finally
+      {
+        if (s_NahimicSettings != null)
+        {
+          s_NahimicSettings.SerializeOnWrite(true);
+        }
       }
     }
 
