@@ -54,15 +54,15 @@ namespace NahimicSettingsWPFControls
         {
             IsBlind = true;
             GetValueFromNS();
+            IsBlind = false;
         }
 
         private void NahimicSettingsBaseControl_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
-                // Writes are not serialized while the value and traits are read, and serializing
-                // is turned back on after the switch. If a COMException escapes partway through,
-                // SerializeOnWrite(true) is never reached.
+                // Writes are not serialized while the value and traits are read; the finally below
+                // turns serializing back on, even when reading fails.
                 SubscribeToNSetting();
                 s_NahimicSettings.SerializeOnWrite(false);
 
@@ -97,12 +97,17 @@ namespace NahimicSettingsWPFControls
                         // handler.
                         throw new System.Exception("Type of Settings not supported");
                 }
-                s_NahimicSettings.SerializeOnWrite(true);
+                IsBlind = false;
                 SetTextBlockColor();
             }
             catch (System.Runtime.InteropServices.COMException err)
             {
                 System.Console.Out.WriteLine("Error ! Not supported settings: " + err.Message);
+            }
+            finally
+            {
+                if (s_NahimicSettings != null)
+                    s_NahimicSettings.SerializeOnWrite(true);
             }
         }
 
