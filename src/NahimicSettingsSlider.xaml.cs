@@ -71,10 +71,15 @@ namespace NahimicSettingsWPFControls
 
     void LockMuteValue()
     {
-      _bLockMuteValue = true;
       // The pending value starts as the current one, so unlocking without a change leaves the mute
-      // state as it was.
-      _bMuteValueToSet = _bMuteValue;
+      // state as it was; a lock taken again keeps the first one's.
+      if (!_bLockMuteValue)
+      {
+        _bMuteValueToSet = _bMuteValue;
+      }
+      _bLockMuteValue = true;
+      // Muted while locked, so the animated values are not written back to the service.
+      _bMuteValue = true;
     }
 
     void UnlockMuteValue()
