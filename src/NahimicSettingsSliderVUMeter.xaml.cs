@@ -23,6 +23,9 @@ namespace NahimicSettingsWPFControls
         /// daemon, the last stops both.
         /// </summary>
         static private int instanceCounter = 0;
+        // Whether this instance is in instanceCounter: a load that failed before counting it is
+        // not taken off on unload.
+        private bool isCounted;
 
         // Save Settings value and vumeter properties to speed up update process
         private double SettingsMinimum;
@@ -183,6 +186,7 @@ namespace NahimicSettingsWPFControls
                         (s_NahimicSettings as INahimicSettingsCOMCtrl).SetBoolSetting(ENahimicSetting.NS_VUMETERDAEMON_ACTIVATE, true);
                     }
                     instanceCounter++;
+                    isCounted = true;
                 }
             }
             catch (COMException ex)
@@ -197,12 +201,12 @@ namespace NahimicSettingsWPFControls
             lock (vumeterTimer)
             {
                 vumeterTimer.Tick -= UpdateVumeter;
-                instanceCounter--;
-                if (instanceCounter == 0)
+                if (isCounted && --instanceCounter == 0)
                 {
                     vumeterTimer.Stop();
                     (s_NahimicSettings as INahimicSettingsCOMCtrl).SetBoolSetting(ENahimicSetting.NS_VUMETERDAEMON_ACTIVATE, false);
                 }
+                isCounted = false;
             }
 
             UnsubscribeFromNSetting();
