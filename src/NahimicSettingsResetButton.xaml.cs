@@ -36,7 +36,7 @@ namespace NahimicSettingsWPFControls
             try
             {
                 // The shared settings object is acquired for the duration of the reset and
-                // released afterwards; a COM failure skips the release.
+                // released afterwards, even after a failure.
                 NahimicSettingsBaseControl.UseNahimicSettings();
 
 
@@ -49,13 +49,14 @@ namespace NahimicSettingsWPFControls
                     (NahimicSettingsBaseControl.s_NahimicSettings as INahimicSettingsCOMCtrl).GetFloatTraits(entry.NSetting, out defaultValue, out minValue, out maxValue);
                     (NahimicSettingsBaseControl.s_NahimicSettings as INahimicSettingsCOMCtrl).SetFloatSetting(entry.NSetting, defaultValue);
                 }
-
-                NahimicSettingsBaseControl.ReleaseNahimicSettings();
-
             }
             catch (COMException ex)
             {
                 Console.Out.WriteLine("Error ! Not supported settings: " + ex.Message);
+            }
+            finally
+            {
+                NahimicSettingsBaseControl.ReleaseNahimicSettings();
             }
         }
 

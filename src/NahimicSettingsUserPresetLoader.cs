@@ -21,14 +21,19 @@ namespace NahimicSettingsWPFControls
                 supportSettingsArray[i] = supportSettings[i].NSetting;
             }
 
-            // The service connection is held only for this load. If LoadParameters throws, the
-            // release below is skipped.
+            // The service connection is held only for this load, and released even when
+            // LoadParameters throws.
             NahimicSettingsBaseControl.UseNahimicSettings();
 
-            if (NahimicSettingsBaseControl.s_NahimicSettings != null)
-                NahimicSettingsBaseControl.s_NahimicSettings.LoadParameters(presetAbsolutePath, supportSettingsArray);
-
-            NahimicSettingsBaseControl.ReleaseNahimicSettings();
+            try
+            {
+                if (NahimicSettingsBaseControl.s_NahimicSettings != null)
+                    NahimicSettingsBaseControl.s_NahimicSettings.LoadParameters(presetAbsolutePath, supportSettingsArray);
+            }
+            finally
+            {
+                NahimicSettingsBaseControl.ReleaseNahimicSettings();
+            }
         }
     }
 }
