@@ -124,6 +124,8 @@ namespace NahimicSettingsWPFControls
     void NahimicSettingsBaseControl_Unloaded(object sender, RoutedEventArgs e)
     {
       UnsubscribeFromNSetting();
+
+      PART_NSVADOutputDeviceListBox.SelectionChanged -= NSVADOutputDeviceListBox_SelectionChanged;
     }
 
     public override void OnApplyTemplate()
