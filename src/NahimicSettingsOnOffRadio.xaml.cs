@@ -47,9 +47,9 @@ namespace NahimicSettingsWPFControls
                 // The virtual-device default flag is read through its own getter rather than the
                 // generic bool lookup.
                 if (NSetting == ENahimicSetting.NS_VAD_AS_DEFAULT_DEVICE)
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).GetVADAsDefaultDevice(out state);
+                    s_NahimicSettings.GetVADAsDefaultDevice(out state);
                 else
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).GetBoolSetting(NSetting, out state);
+                    s_NahimicSettings.GetBoolSetting(NSetting, out state);
 
                 // The radio is checked when the setting matches this button's role: an on-button
                 // shows true, an off-button shows false, so a pair of buttons sharing a group
@@ -69,12 +69,12 @@ namespace NahimicSettingsWPFControls
             {
                 // Subscribing first means later changes to this setting reach Notify.
                 SubscribeToNSetting();
-                (s_NahimicSettings as INahimicSettingsCOMCtrl).SerializeOnWrite(false);
+                s_NahimicSettings.SerializeOnWrite(false);
 
                 bool state = false;
 
                 if(s_NahimicSettings!=null)
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).GetBoolSetting(NSetting, out state);
+                    s_NahimicSettings.GetBoolSetting(NSetting, out state);
 
                 PART_NSRadio.GroupName = GroupName;
                 // Set before the Checked and Unchecked handlers are attached, so the initial state
@@ -100,7 +100,7 @@ namespace NahimicSettingsWPFControls
             {
                 // Writes are serialized again even when the setting failed to load.
                 if (s_NahimicSettings != null)
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).SerializeOnWrite(true);
+                    s_NahimicSettings.SerializeOnWrite(true);
             }
         }
 
@@ -131,7 +131,7 @@ namespace NahimicSettingsWPFControls
                 // Do NOT send the value when mute button is pressed (because sending is done on the mute button handler)
                 if (IsMuted == false)
                 {
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).SetBoolSetting(NSetting, !IsOffButton);
+                    s_NahimicSettings.SetBoolSetting(NSetting, !IsOffButton);
                 }
 
                 if(Checked != null)
@@ -155,7 +155,7 @@ namespace NahimicSettingsWPFControls
                 // Do NOT send the value when mute button is pressed (because sending is done on the mute button handler)
                 if (IsMuted == false)
                 {
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).SetBoolSetting(NSetting, IsOffButton);
+                    s_NahimicSettings.SetBoolSetting(NSetting, IsOffButton);
                 }
                 if (Unchecked != null)
                 {

@@ -46,8 +46,8 @@ namespace NahimicSettingsWPFControls
                 {
                     float defaultValue, minValue, maxValue;
                     maxValue = 0;	// just here to avoid warning about uninitialized local variable
-                    (NahimicSettingsBaseControl.s_NahimicSettings as INahimicSettingsCOMCtrl).GetFloatTraits(entry.NSetting, out defaultValue, out minValue, out maxValue);
-                    (NahimicSettingsBaseControl.s_NahimicSettings as INahimicSettingsCOMCtrl).SetFloatSetting(entry.NSetting, defaultValue);
+                    NahimicSettingsBaseControl.s_NahimicSettings.GetFloatTraits(entry.NSetting, out defaultValue, out minValue, out maxValue);
+                    NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(entry.NSetting, defaultValue);
                 }
             }
             catch (COMException ex)

@@ -66,7 +66,7 @@ namespace NahimicSettingsWPFControls
                     // Maps the slider position into the setting's own range, e.g. slider 0..100 at
                     // 50 with setting range -10..10 gives 0.
                     double value = Scale(slider.Value, slider.Minimum, slider.Maximum, SettingsMinimum, SettingsMaximum);
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).SetFloatSetting(NSetting, (float)value);
+                    s_NahimicSettings.SetFloatSetting(NSetting, (float)value);
                 }
 
             //Raise the event to inform user if the value has been changed
@@ -82,7 +82,7 @@ namespace NahimicSettingsWPFControls
         public void UpdateVumeter(object sender, EventArgs e)
         {
             float result = 0;
-            (s_NahimicSettings as INahimicSettingsCOMCtrl).GetVUMeterEnergy(VUMeterNSetting, out result);
+            s_NahimicSettings.GetVUMeterEnergy(VUMeterNSetting, out result);
             SettingsValue = result;
 
             //No need for animation, animation is only for the main slider
@@ -100,7 +100,7 @@ namespace NahimicSettingsWPFControls
 
             float result = 0;
             // Scale the value to the slider's Minimum/Maximum
-            (s_NahimicSettings as INahimicSettingsCOMCtrl).GetFloatSetting(NSetting, out result);
+            s_NahimicSettings.GetFloatSetting(NSetting, out result);
             SettingsValue = result;
 
             double newSliderValue = Scale(SettingsValue, SettingsMinimum, SettingsMaximum, PART_NSSlider.Minimum, PART_NSSlider.Maximum);
@@ -133,12 +133,12 @@ namespace NahimicSettingsWPFControls
 
                 float result, min, max;
 
-                (s_NahimicSettings as INahimicSettingsCOMCtrl).GetFloatTraits(NSetting, out result, out min, out max);
+                s_NahimicSettings.GetFloatTraits(NSetting, out result, out min, out max);
                 SettingsDefault = result;
                 SettingsMinimum = min;
                 SettingsMaximum = max;
 
-                (s_NahimicSettings as INahimicSettingsCOMCtrl).GetFloatSetting(NSetting, out result);
+                s_NahimicSettings.GetFloatSetting(NSetting, out result);
 
 
                 // Both bounds left at 0 mean the slider uses the setting's own range.
@@ -163,7 +163,7 @@ namespace NahimicSettingsWPFControls
 
                 //Get hold of the vumeter properties 
 
-                (s_NahimicSettings as INahimicSettingsCOMCtrl).GetFloatTraits(VUMeterNSetting, out result, out min, out max);
+                s_NahimicSettings.GetFloatTraits(VUMeterNSetting, out result, out min, out max);
                 VUMeterSettingsDefault = result;
                 VUMeterSettingsMinimum = min;
                 VUMeterSettingsMaximum = max;
@@ -183,7 +183,7 @@ namespace NahimicSettingsWPFControls
                     if (instanceCounter == 0)
                     {
                         vumeterTimer.Start();
-                        (s_NahimicSettings as INahimicSettingsCOMCtrl).SetBoolSetting(ENahimicSetting.NS_VUMETERDAEMON_ACTIVATE, true);
+                        s_NahimicSettings.SetBoolSetting(ENahimicSetting.NS_VUMETERDAEMON_ACTIVATE, true);
                     }
                     instanceCounter++;
                     isCounted = true;
@@ -204,7 +204,7 @@ namespace NahimicSettingsWPFControls
                 if (isCounted && --instanceCounter == 0)
                 {
                     vumeterTimer.Stop();
-                    (s_NahimicSettings as INahimicSettingsCOMCtrl).SetBoolSetting(ENahimicSetting.NS_VUMETERDAEMON_ACTIVATE, false);
+                    s_NahimicSettings.SetBoolSetting(ENahimicSetting.NS_VUMETERDAEMON_ACTIVATE, false);
                 }
                 isCounted = false;
             }

@@ -49,7 +49,7 @@ namespace NahimicSettingsWPFControls
             // Each layout grid is enabled only for an exact channel mask: 3 for 2.0, 63 for 5.1,
             // 1599 for 7.1; any other mask disables all three.
             int sourceAudioMask = 3;
-            (s_NahimicSettings as INahimicSettingsCOMCtrl).GetSourceAudioMask(out sourceAudioMask);
+            s_NahimicSettings.GetSourceAudioMask(out sourceAudioMask);
             PART_Grid20.IsEnabled = sourceAudioMask == 3;
             PART_Grid51.IsEnabled = sourceAudioMask == 63;
             PART_Grid71.IsEnabled = sourceAudioMask == 1599;
