@@ -184,12 +184,12 @@ namespace NahimicSettingsWPFControls
       Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
       {
         IsBlind = true;
-        float bValue = 0;
+        float fValue = 0;
         if (s_NahimicSettings != null)
         {
-          s_NahimicSettings.GetFloatSetting(NSetting, out bValue);
+          s_NahimicSettings.GetFloatSetting(NSetting, out fValue);
         }
-        SettingsValue = bValue;
+        SettingsValue = fValue;
         if (PART_NSSlider != null)
         {
           // Mute is locked until the animation completes, so a mute change made meanwhile is
@@ -234,13 +234,13 @@ namespace NahimicSettingsWPFControls
         // Writes are not serialized during setup; the finally below turns them back on, even
         // after a COM failure.
         s_NahimicSettings.SerializeOnWrite(false);
-        float bDefaultValue, bMin, bMax;
-        s_NahimicSettings.GetFloatTraits(NSetting, out bDefaultValue, out bMin, out bMax);
-        SettingsDefault = (double)bDefaultValue;
-        SettingsMinimum = (double)bMin;
-        SettingsMaximum = (double)bMax;
-        float bValue;
-        s_NahimicSettings.GetFloatSetting(NSetting, out bValue);
+        float fDefaultValue, fMin, fMax;
+        s_NahimicSettings.GetFloatTraits(NSetting, out fDefaultValue, out fMin, out fMax);
+        SettingsDefault = fDefaultValue;
+        SettingsMinimum = fMin;
+        SettingsMaximum = fMax;
+        float fValue;
+        s_NahimicSettings.GetFloatSetting(NSetting, out fValue);
 
         // Both bounds left at their default of 0 means no range was given, so the setting's own
         // range is used.
@@ -261,7 +261,7 @@ namespace NahimicSettingsWPFControls
         PART_NSSlider.PreviewMouseUp += NSSlider_MouseUp;
         PART_NSSlider.PreviewMouseDown += NSSlider_MouseDown;
 
-        PART_NSSlider.Value = Scale(bValue, SettingsMinimum, SettingsMaximum, PART_NSSlider.Minimum, PART_NSSlider.Maximum);
+        PART_NSSlider.Value = Scale(fValue, SettingsMinimum, SettingsMaximum, PART_NSSlider.Minimum, PART_NSSlider.Maximum);
 
         IsBlind = false;
       }
