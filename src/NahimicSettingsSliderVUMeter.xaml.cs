@@ -253,10 +253,10 @@ namespace NahimicSettingsWPFControls
         {
             base.OnApplyTemplate();
 
-            SliderLevel Slider = GetTemplateChild("PART_NSSlider") as SliderLevel;
-            if (Slider != null)
+            SliderLevel slider = GetTemplateChild("PART_NSSlider") as SliderLevel;
+            if (slider != null)
             {
-                PART_NSSlider = Slider;
+                PART_NSSlider = slider;
             }
         }
     }

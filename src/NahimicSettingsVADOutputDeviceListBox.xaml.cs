@@ -36,7 +36,7 @@ namespace NahimicSettingsWPFControls
   public partial class NahimicSettingsVADOutputDeviceListBox : NahimicSettingsBaseControl
   {
     NahimicSettignsVADOutputDevicesList NSVADOutputDeviceList;
-    BShortStringArray s_bshstringArray;
+    BShortStringArray deviceNamesArray;
 
     public NahimicSettingsVADOutputDeviceListBox()
     {
@@ -51,7 +51,7 @@ namespace NahimicSettingsWPFControls
     {
       try
       {
-        s_NahimicSettings.DestroyShortStringArrayInstance(ref s_bshstringArray);
+        s_NahimicSettings.DestroyShortStringArrayInstance(ref deviceNamesArray);
       }
       catch
       {
@@ -80,10 +80,10 @@ namespace NahimicSettingsWPFControls
       int iCount = 0;
       int deviceId = 0;
       s_NahimicSettings.GetOutputDeviceCount(out iCount);
-      s_NahimicSettings.GetOutputDeviceNames(ref s_bshstringArray);
+      s_NahimicSettings.GetOutputDeviceNames(ref deviceNamesArray);
       // Names are read from the array the service filled; iCount must not exceed its length or
       // indexing throws.
-      string[] astrDevices = (string[])s_bshstringArray.aBString;
+      string[] astrDevices = (string[])deviceNamesArray.aBString;
 
       PART_NSVADOutputDeviceListBox.Items.Clear();
       // Each device's Id is its position in the list, which matches the index used for
@@ -111,7 +111,7 @@ namespace NahimicSettingsWPFControls
 
         NSVADOutputDeviceList = new NahimicSettignsVADOutputDevicesList();
 
-        s_NahimicSettings.CreateShortStringArrayInstance(ref s_bshstringArray);
+        s_NahimicSettings.CreateShortStringArrayInstance(ref deviceNamesArray);
 
         updateFromNahimicSettings();
       }
